@@ -16,14 +16,14 @@ class Globalclass
     static bool m_PrtHead = true;
     
     /// <summary>
-    /// Each set stores at the current slot then advances count1, so a get after a set reads the
-    /// next, still unset slot (null), not the value just written.
+    /// Each set stores at the current slot then advances count1; a get reads the value written
+    /// last (null before any set).
     /// </summary>
     static public string GlobalVar
     {
         get
         {
-            return m_vari[count1];
+            return count1 == 0 ? null : m_vari[count1 - 1];
         }
         set 
         {

@@ -521,7 +521,7 @@ namespace BluetoothApplication
                                     auto_mann = result[3];
                                     if (auto_mann == "G")
                                     {
-                                        if (result.GetLength(0) > 1 && Enumerable.Count(result) >= 9)
+                                        if (result.GetLength(0) > 1 && Enumerable.Count(result) >= 10)
                                         {
                                             RecordID = result[0];
                                             date = result[1];
@@ -570,7 +570,7 @@ namespace BluetoothApplication
                                     }
                                     else if (auto_mann == "P" || auto_mann == "D")
                                     {
-                                        if (result.GetLength(0) > 1 && Enumerable.Count(result) >= 9)
+                                        if (result.GetLength(0) > 1 && Enumerable.Count(result) >= 10)
                                         {
                                             RecordID = result[0];
                                             date = result[1];
@@ -613,6 +613,9 @@ namespace BluetoothApplication
                             #endregion
                         catch (Exception ex)
                         {
+                            // A line that fails, such as a read that timed out, still counts, so
+                            // the loop ends; it adds no row.
+                            rec_count++;
                             MessageBox.Show(ex.Message);
                         }
                         
@@ -648,6 +651,7 @@ namespace BluetoothApplication
                 catch (Exception ex)
                 {
                     var msg = ex.Message;
+                    MessageBox.Show(msg, "QA-ESIII Mini Plug-In", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
                 finally
                 {
@@ -988,6 +992,7 @@ namespace BluetoothApplication
                 StreamReader Reader12 = new StreamReader(f1);
 
                 myReader = new StringReader(Reader12.ReadToEnd());
+                Reader12.Close();
                
 
                 DataTable newTable = GetDataTabletFromCSVFile(txtSelPrintFileName.Text);
@@ -1100,6 +1105,11 @@ namespace BluetoothApplication
                     _portName = usbportname;
                     usbport = true;
                     _globalSerialPort = _globalUSBPort;
+                    // A Bluetooth port that also answered is closed, so a rescan can open it again.
+                    if (_globalBlueToothPort != null && _globalBlueToothPort.IsOpen)
+                    {
+                        _globalBlueToothPort.Close();
+                    }
                 }
 
                 else
@@ -1155,6 +1165,11 @@ namespace BluetoothApplication
                         srPort = SerialPortConnect;
                     }
                 }
+                // A port that is not handed back is closed, so a rescan can open it again.
+                if (srPort == null)
+                {
+                    SerialPortConnect.Close();
+                }
 
 
             }
@@ -1182,7 +1197,7 @@ namespace BluetoothApplication
         {
             try
             {
-                if (cmd == "XRECS")
+                if (cmd.Trim() == "XRECS")
                 {
                     System.Threading.Thread.Sleep(2000);
                 }

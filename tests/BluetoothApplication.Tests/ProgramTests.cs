@@ -99,7 +99,7 @@ namespace BluetoothApplication.Tests
         [Fact]
         public void DownloadWritesTheRecordsToCsvAndRejectsAnIllegalName()
         {
-            using (new Analyser("cable", "1,01/02/2026,10:00:00,G,200,1.5,150.2,866.4,2450,1.41", "2,01/02/2026,10:05:00,H,1.2,245.3", "3,01/02/2026,10:10:00,C,300", "4,01/02/2026,10:15:00,X"))
+            using (new Analyser("cable", "1,01/02/2026,10:00:00,G,200,1.5,150.2,866.4,2450,1.41", "2,01/02/2026,10:05:00,H,1.2,245.3", "3,01/02/2026,10:10:00,C,300", "4,01/02/2026,10:15:00,X", "5,01/02/2026,10:20:00,P,100,2.0,75.8,870.1,1230"))
             {
                 Form1 form = ShowForm1();
                 Button download = Field<Button>(form, "btnStart");
@@ -112,7 +112,6 @@ namespace BluetoothApplication.Tests
                 string path = Output + "\\" + name.Text;
                 Assert.Equal(path, Field<TextBox>(form, "txtSelPrintFileName").Text);
                 string[] lines = File.ReadAllLines(path);
-                File.Delete(path);
                 Assert.Equal(new[]
                 {
                     "\"ModelName\",\"QA-ESIII\"",
@@ -123,7 +122,18 @@ namespace BluetoothApplication.Tests
                     "\"2\",\"01/02/2026\",\"10:05:00\",\"H\",\"\",\"1.2\",\"\",\"245.3\",\"\",\"\"",
                     "\"3\",\"01/02/2026\",\"10:10:00\",\"C\",\"300\",\"\",\"\",\"\",\"\",\"\"",
                     "\"4\",\"01/02/2026\",\"10:15:00\",\"N/A\",\"\",\"\",\"\",\"\",\"\",\"\"",
+                    // A P line without its crest factor is too short for its type: its row keeps
+                    // the fields of the line before it.
+                    "\"4\",\"01/02/2026\",\"10:15:00\",\"N/A\",\"\",\"\",\"\",\"\",\"\",\"\"",
                 }, lines);
+
+                // Fewer lines than the count arrive: the missing one times out and the download ends.
+                Form1.strInitialResponse = "1,01/02/2026,10:00:00,C,300";
+                Form1.no_of_records = 2;
+                List<Form> boxes = Answering(() => typeof(Form1).GetMethod("sp_DataReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null));
+                Assert.Equal(new[] { "The operation has timed out.", "Successfully imported Test Results" }, boxes.Select(MessageText));
+                Assert.Equal(5, File.ReadAllLines(path).Length);
+                File.Delete(path);
             }
         }
 
@@ -164,6 +174,10 @@ namespace BluetoothApplication.Tests
                 Assert.Equal(new object[] { "1", "01/02/2026", "10:00:00", "G", "200", "1.5", "150.2", "866.4", "2450", "-", "QA-ESIII", "V1.00", "QAE3-0001" }, source.Value.Rows[0].ItemArray);
                 Assert.Equal(new object[] { "2", "01/02/2026", "10:10:00", "C", "300", DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, "QA-ESIII", "V1.00", "QAE3-0001" }, source.Value.Rows[1].ItemArray);
                 Assert.Equal(2, source.Value.Rows.Count);
+
+                PropertyInfo stored = typeof(Form1).Assembly.GetType("Globalclass").GetProperty("GlobalVar");
+                stored.SetValue(null, "QAE3-0001");
+                Assert.Equal("QAE3-0001", stored.GetValue(null));
 
                 File.WriteAllText(csv, "");
                 Assert.Equal("File is Invalid or corrupted", MessageText(Answering(print.PerformClick).Single()));
@@ -212,6 +226,11 @@ namespace BluetoothApplication.Tests
             {
                 timer.Tick += (s, e) =>
                 {
+                    // A download that keeps failing is ended, so its test fails instead of hanging.
+                    if (dialogs.Count > 10)
+                    {
+                        Form1.no_of_records = 0;
+                    }
                     foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !dialogs.Contains(f)).ToList())
                     {
                         dialogs.Add(dialog);
