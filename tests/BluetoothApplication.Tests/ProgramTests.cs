@@ -112,6 +112,7 @@ namespace BluetoothApplication.Tests
                 string path = Output + "\\" + name.Text;
                 Assert.Equal(path, Field<TextBox>(form, "txtSelPrintFileName").Text);
                 string[] lines = File.ReadAllLines(path);
+                File.Delete(path);
                 Assert.Equal(new[]
                 {
                     "\"ModelName\",\"QA-ESIII\"",
