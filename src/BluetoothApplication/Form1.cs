@@ -24,7 +24,7 @@ namespace BluetoothApplication
         #region Declarations
 
         /// <summary>
-        /// This refers to the USB or Bluetooth port chosen by findindrigh_com. All commands after
+        /// This refers to the USB or Bluetooth port chosen by FindRightComPort. All commands after
         /// discovery go through it.
         /// </summary>
         public static SerialPort _globalSerialPort = null;
@@ -385,7 +385,7 @@ namespace BluetoothApplication
                 }
             }
 
-            if (!findindrigh_com())
+            if (!FindRightComPort())
             {
                 label1.Visible = false;
                 this.Enabled = false;
@@ -1026,34 +1026,34 @@ namespace BluetoothApplication
         #endregion btnPrint_Click
 
 
-        #region findindrigh_com
+        #region FindRightComPort
         /// <summary>
         /// Finding the correct com port 
         /// </summary>
-        private bool findindrigh_com()
+        private bool FindRightComPort()
         {
             try
             {
                 // OpenSubKey returns null when no serial ports are mapped. GetValueNames then
                 // throws, and the outer handler shows the error and returns false.
                 RegistryKey Key = Registry.LocalMachine.OpenSubKey("Hardware\\DEVICEMAP\\SERIALCOMM", false);
-                string gb_devie = string.Empty;
-                bool com_foound = false;
+                string identResponse = string.Empty;
+                bool comFound = false;
                 bool usbFound = false;
                 string usbportname = string.Empty;
-                string bptportname = string.Empty;
+                string bluetoothportname = string.Empty;
                 SerialPort SerialPortConnect = null;
                 string result;
 
                 string[] deviceNameArray = Key.GetValueNames();
-                string cnt;
+                string portNumber;
 
                 // Under SERIALCOMM, each value name is a device path and its data is the port
                 // name. Only the digits are kept to rebuild the name; for example, "COM12" gives
                 // "12" and then "COM12" again.
                 foreach (string deviceName in deviceNameArray)
                 {
-                    cnt = string.Empty;
+                    portNumber = string.Empty;
                     try
                     {
                         result = Key.GetValue(deviceName).ToString();
@@ -1061,31 +1061,31 @@ namespace BluetoothApplication
                         {
                             if (char.IsDigit(c))
                             {
-                                cnt += c;
+                                portNumber += c;
                             }
                         }
 
-                        result = "COM" + Convert.ToString(cnt);
+                        result = "COM" + portNumber;
                         #region validate every COM port
 
                         // Every listed port is opened and sent IDENT. A port that throws or does
                         // not answer in time gives an empty response and is skipped.
-                        ValidateSerialPort("IDENT", result, out gb_devie, out SerialPortConnect);
+                        ValidateSerialPort("IDENT", result, out identResponse, out SerialPortConnect);
 
-                        if(gb_devie.Contains("QA-ESIII"))
+                        if(identResponse.Contains("QA-ESIII"))
                         {
                             // Value names containing "BthModem" are Bluetooth serial links; any
                             // other port that answers counts as a wired serial connection. If
                             // several ports answer, the last one of each kind is kept.
                             if(deviceName.Contains("BthModem"))
                             {
-                                com_foound = true;
-                                bptportname = result;
+                                comFound = true;
+                                bluetoothportname = result;
                                 _globalBlueToothPort = SerialPortConnect;
                             }
                             else
                             {
-                                com_foound = true;
+                                comFound = true;
                                 usbFound = true;
                                 usbportname = result;
                                 _globalUSBPort = SerialPortConnect;
@@ -1114,12 +1114,12 @@ namespace BluetoothApplication
 
                 else
                 {
-                    _portName = bptportname;
+                    _portName = bluetoothportname;
                     usbport = false;
                     _globalSerialPort = _globalBlueToothPort;
                 }
 
-                return com_foound;
+                return comFound;
             }
             catch (Exception ex)
             {
@@ -1387,7 +1387,7 @@ namespace BluetoothApplication
             {
 
                 lblConnectMsg.Visible = false;
-                if (!findindrigh_com())
+                if (!FindRightComPort())
                 {
                     btnStart.Enabled = false;
 
