@@ -103,11 +103,11 @@ namespace BluetoothApplication
 
         public static string strInitialResponse = string.Empty;
 
-        public static string strInitialResponse_initial = string.Empty;
+        public static string strSerialNumber = string.Empty;
 
-        public static string strmdoel = string.Empty;
-        public static string strmdoel_n = string.Empty;
-        public static string strmdoel_v = string.Empty;
+        public static string strModel = string.Empty;
+        public static string strModelName = string.Empty;
+        public static string strModelVersion = string.Empty;
 
         internal class ProcessConnection
         {
@@ -278,9 +278,9 @@ namespace BluetoothApplication
                 // These come from the static fields set in btnStart_Click from the SN and IDENT
                 // replies. They must be set before the file is written, or the preamble rows are
                 // empty.
-                headersTable.Rows.Add("ModelName", strmdoel_n);
-                headersTable.Rows.Add("ModelVersion", strmdoel_v);
-                headersTable.Rows.Add("SerialNumber", strInitialResponse_initial);
+                headersTable.Rows.Add("ModelName", strModelName);
+                headersTable.Rows.Add("ModelVersion", strModelVersion);
+                headersTable.Rows.Add("SerialNumber", strSerialNumber);
 
                 string[] headerStringArray = null;
 
@@ -788,32 +788,32 @@ namespace BluetoothApplication
         private void btnStart_Click(object sender, EventArgs e)
         {
             txtSelPrintFileName.Text = "";
-            strInitialResponse_initial = string.Empty;
+            strSerialNumber = string.Empty;
             string csvFilePath = string.Empty;
             btnStart.Enabled = false;
 
-            strInitialResponse_initial = SendReceiveCmd("SN\r\n", _globalSerialPort);
+            strSerialNumber = SendReceiveCmd("SN\r\n", _globalSerialPort);
 
-            strmdoel = SendReceiveCmd("IDENT\r\n", _globalSerialPort);
+            strModel = SendReceiveCmd("IDENT\r\n", _globalSerialPort);
 
             // An empty reply means IDENT failed or timed out, because SendReceiveCmd returns
             // string.Empty on any error. That case, and a reply containing "QAES", take the
             // disconnected branch below.
-            if (!string.IsNullOrEmpty(strmdoel) && !strmdoel.Contains("QAES"))
+            if (!string.IsNullOrEmpty(strModel) && !strModel.Contains("QAES"))
             {
                 // The IDENT reply is comma-separated with the model name first and the version
                 // second. With fewer than two fields, both are blanked so the CSV preamble still
                 // has its rows.
-                var splModelitems = strmdoel.Split(',');
-                if (splModelitems.Length >= 2)
+                var modelItems = strModel.Split(',');
+                if (modelItems.Length >= 2)
                 {
-                    strmdoel_n = splModelitems[0];
-                    strmdoel_v = splModelitems[1];
+                    strModelName = modelItems[0];
+                    strModelVersion = modelItems[1];
                 }
                 else
                 {
-                    strmdoel_n = "";
-                    strmdoel_v = "";
+                    strModelName = "";
+                    strModelVersion = "";
                 }
 
                 try

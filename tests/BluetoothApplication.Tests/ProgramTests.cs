@@ -152,9 +152,9 @@ namespace BluetoothApplication.Tests
             }
             records.Rows.Add("1", "01/02/2026", "10:00:00", "G", "200", "1.5", "150.2", "866.4", "2450", "#1.41");
             records.Rows.Add("2", "01/02/2026", "10:10:00", "C", "300", "", "", "", "", "");
-            Form1.strmdoel_n = "QA-ESIII";
-            Form1.strmdoel_v = "V1.00";
-            Form1.strInitialResponse_initial = "QAE3-0001";
+            Form1.strModelName = "QA-ESIII";
+            Form1.strModelVersion = "V1.00";
+            Form1.strSerialNumber = "QAE3-0001";
             Form1.Rfc4180Writer.WriteDataTable(records, new StreamWriter(csv, false, Encoding.UTF8), true);
             Field<TextBox>(form, "txtSelPrintFileName").Text = csv;
             Field<TextBox>(form, "TxtPrintTitle").Text = "";
