@@ -284,7 +284,7 @@ namespace BluetoothApplication
 
                 string[] headerStringArray = null;
 
-                // The three preamble rows come before the column header. GetDataTabletFromCSVFile
+                // The three preamble rows come before the column header. GetDataTableFromCSVFile
                 // relies on this exact layout when it reads the file back.
                 foreach (DataRow dr in headersTable.Rows)
                 {
@@ -995,7 +995,7 @@ namespace BluetoothApplication
                 Reader12.Close();
                
 
-                DataTable newTable = GetDataTabletFromCSVFile(txtSelPrintFileName.Text);
+                DataTable newTable = GetDataTableFromCSVFile(txtSelPrintFileName.Text);
                 // The data source name and the three parameter names must match those defined in
                 // Report1.rdlc, or the report fails to render.
                 ReportDataSource reportDataSource = new ReportDataSource("DataSet1_DataTable1", newTable);
@@ -1243,7 +1243,7 @@ namespace BluetoothApplication
         }
         #endregion
 
-        public static DataTable GetDataTabletFromCSVFile(string csv_file_path)
+        public static DataTable GetDataTableFromCSVFile(string csv_file_path)
         {
            
             DataTable csvData = new DataTable();
@@ -1264,9 +1264,9 @@ namespace BluetoothApplication
             
             try
             {
-                string[] row1 = new string[3];
-                int row1_cntr = 0;
-                int int_cntr = 0;
+                string[] preambleValues = new string[3];
+                int preambleIndex = 0;
+                int fieldIndex = 0;
                 using (Microsoft.VisualBasic.FileIO.TextFieldParser csvReader = new Microsoft.VisualBasic.FileIO.TextFieldParser(csv_file_path))
                 {
                     csvReader.SetDelimiters(new string[] { "," });
@@ -1280,35 +1280,35 @@ namespace BluetoothApplication
                     // reads it as the "header" and field 1 is the model name. This parse depends
                     // on that three-line preamble: ModelName, ModelVersion, SerialNumber, then the
                     // column header line.
-                    row1[row1_cntr] = headers[1];
-                    row1_cntr++;
+                    preambleValues[preambleIndex] = headers[1];
+                    preambleIndex++;
 
 
                     string[] fields = new string[12];
-                    string[] newfield = new string[13];
+                    string[] rowValues = new string[13];
 
                     while (!csvReader.EndOfData)
                     {
-                        int_cntr = 0;
+                        fieldIndex = 0;
                         fields = csvReader.ReadFields();
 
                         // This skips the column header line. Contains compares whole fields, so
                         // only a field exactly equal to "Record" matches.
-                        if (Enumerable.Contains<string>(fields, "Record"))
+                        if (fields.Contains("Record"))
                         {
 
                         }
                         else
                         {
                             // Only the preamble rows have fewer than three fields, so they fill
-                            // row1[1] and row1[2] with the model version and serial number. A
-                            // fourth short row would index past row1's three slots. The
-                            // IndexOutOfRangeException is caught below, and the rows read so far
-                            // are returned.
-                            if (Enumerable.Count(fields) < 3)
+                            // preambleValues[1] and preambleValues[2] with the model version and
+                            // serial number. A fourth short row would index past the three slots of
+                            // preambleValues. The IndexOutOfRangeException is caught below, and the
+                            // rows read so far are returned.
+                            if (fields.Length < 3)
                             {
-                                row1[row1_cntr] = fields[1];
-                                row1_cntr++;
+                                preambleValues[preambleIndex] = fields[1];
+                                preambleIndex++;
                             }
                             else
                             {
@@ -1329,24 +1329,24 @@ namespace BluetoothApplication
 
                                 foreach (var item in fields)
                                 {
-                                    newfield[int_cntr] = item;
-                                    int_cntr++;
+                                    rowValues[fieldIndex] = item;
+                                    fieldIndex++;
                                 }
 
                                 // Each data row is the ten CSV fields followed by the three
                                 // preamble values, filling all 13 columns. A line with more than
-                                // ten fields runs past newfield and ends in the same
+                                // ten fields runs past rowValues and ends in the same
                                 // IndexOutOfRangeException handler.
-                                foreach (var item1 in row1)
+                                foreach (var preambleValue in preambleValues)
                                 {
-                                    newfield[int_cntr] = item1;
-                                    int_cntr++;
+                                    rowValues[fieldIndex] = preambleValue;
+                                    fieldIndex++;
                                 }
 
                                 // Values are placed by position, not by column name. That is why
                                 // "DelaySec" here can differ from "Delay Sec" in the CSV header,
                                 // and why the column order must match the order of the writer.
-                                csvData.Rows.Add(newfield);
+                                csvData.Rows.Add(rowValues);
                             }
 
                         }
@@ -1354,7 +1354,7 @@ namespace BluetoothApplication
 
                 }
             }
-            catch (IndexOutOfRangeException ex)
+            catch (IndexOutOfRangeException)
             {
                 MessageBox.Show("File is Invalid or corrupted", "QA-ESIII Mini Plug-In", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
