@@ -484,7 +484,7 @@ namespace BluetoothApplication
             {
                 string[] result;
                 string date = string.Empty;
-                String auto_mann = String.Empty;
+                String testTypeCode = String.Empty;
 
                 try
                 {
@@ -495,8 +495,7 @@ namespace BluetoothApplication
 
                         try
                         {
-                        
-                                string mftresults;      /// 保存测试结果
+                            string mftresults;
                             // The first record was already read as the XRECS reply. Only the later
                             // records come from ReadLine.
                             if(rec_count == 0)
@@ -516,12 +515,12 @@ namespace BluetoothApplication
                                 // the load value. Any other code keeps just record, date and time,
                                 // with the type shown as "N/A".
                                 result = mftresults.Split(',');
-                                if (Enumerable.Count(result) >= 4)
+                                if (result.Length >= 4)
                                 {
-                                    auto_mann = result[3];
-                                    if (auto_mann == "G")
+                                    testTypeCode = result[3];
+                                    if (testTypeCode == "G")
                                     {
-                                        if (result.GetLength(0) > 1 && Enumerable.Count(result) >= 10)
+                                        if (result.Length >= 10)
                                         {
                                             RecordID = result[0];
                                             date = result[1];
@@ -535,9 +534,9 @@ namespace BluetoothApplication
                                             crest_fact = result[9];
                                         }
                                     }
-                                    else if (auto_mann == "H" || auto_mann == "V")
+                                    else if (testTypeCode == "H" || testTypeCode == "V")
                                     {
-                                        if (result.GetLength(0) > 1 && Enumerable.Count(result) >= 6)
+                                        if (result.Length >= 6)
                                         {
                                             RecordID = result[0];
                                             date = result[1];
@@ -551,9 +550,9 @@ namespace BluetoothApplication
                                             crest_fact = "";
                                         }
                                     }
-                                    else if (auto_mann == "C")
+                                    else if (testTypeCode == "C")
                                     {
-                                        if (result.GetLength(0) > 1 && Enumerable.Count(result) >= 5)
+                                        if (result.Length >= 5)
                                         {
                                             RecordID = result[0];
                                             date = result[1];
@@ -568,9 +567,9 @@ namespace BluetoothApplication
                                         }
 
                                     }
-                                    else if (auto_mann == "P" || auto_mann == "D")
+                                    else if (testTypeCode == "P" || testTypeCode == "D")
                                     {
-                                        if (result.GetLength(0) > 1 && Enumerable.Count(result) >= 10)
+                                        if (result.Length >= 10)
                                         {
                                             RecordID = result[0];
                                             date = result[1];
@@ -585,7 +584,7 @@ namespace BluetoothApplication
                                         }
 
                                     }
-                                    else if (Enumerable.Count(result) >= 3)
+                                    else if (result.Length >= 3)
                                     {
                                         RecordID = result[0];
                                         date = result[1];
@@ -650,8 +649,7 @@ namespace BluetoothApplication
                 }
                 catch (Exception ex)
                 {
-                    var msg = ex.Message;
-                    MessageBox.Show(msg, "QA-ESIII Mini Plug-In", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(ex.Message, "QA-ESIII Mini Plug-In", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
                 finally
                 {
@@ -715,7 +713,7 @@ namespace BluetoothApplication
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             finally
@@ -887,7 +885,7 @@ namespace BluetoothApplication
                     }
                     txtSelPrintFileName.Text = csvFilePath;
                 }
-                catch (IOException ioe)
+                catch (IOException)
                 {
                     MessageBox.Show("QA-ESIII device might be Disconnected!", "QA-ESIII Mini Plug-In", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
@@ -1173,9 +1171,8 @@ namespace BluetoothApplication
 
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
                 if (SerialPortConnect != null)
                 {
                     SerialPortConnect.Close();
@@ -1204,12 +1201,10 @@ namespace BluetoothApplication
                 // WriteLine adds the port's NewLine after the command, and ReadLine waits for one
                 // reply line up to ReadTimeout.
                 srPort.WriteLine(cmd + "\r\n");
-                string response = srPort.ReadLine();
-                return response;
+                return srPort.ReadLine();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
                 return string.Empty;
             }
         }
@@ -1462,7 +1457,7 @@ namespace BluetoothApplication
                 #endregion PrintHeader
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
