@@ -672,18 +672,18 @@ namespace BluetoothApplication
             try
             {
                 btnBrowsePrintFile.Enabled = false;
-                string csvTempPath1 = BrowseFile("*.csv");
+                string csvPath = BrowseFile("*.csv");
 
-                if (csvTempPath1.Length > 0)
+                if (csvPath.Length > 0)
                 {
                     txtSelPrintFileName.Clear();
-                    txtSelPrintFileName.Text = csvTempPath1;
+                    txtSelPrintFileName.Text = csvPath;
                     txtSelPrintFileName.Select(txtSelPrintFileName.Text.Length, 0);
                     TxtPrintTitle.Enabled = true;
 
                     List<string> strIds = new List<string>();
 
-                    using (StreamReader objStreamReader = new StreamReader(csvTempPath1, Encoding.UTF8))
+                    using (StreamReader objStreamReader = new StreamReader(csvPath, Encoding.UTF8))
                     {
                         // The first line (the ModelName row) is skipped.
                         objStreamReader.ReadLine();
@@ -694,10 +694,9 @@ namespace BluetoothApplication
 
                             if (substring.Length > 2)
                             {
-                                char e1 = '"';
                                 for (int i = 0; i < substring.Length; i++)
                                 {
-                                    if (substring[i].Contains(e1.ToString()))
+                                    if (substring[i].Contains("\""))
                                     {
                                         substring[i] = substring[i].Replace('"', ' ');
                                         i = i + 1;
@@ -826,8 +825,8 @@ namespace BluetoothApplication
                     }
                     // A name starting with '.' (for example ".csv") leaves an empty first part and
                     // is rejected.
-                    string[] csvF_Name = txtSelFileName.Text.Trim().Split('.');
-                    if (String.IsNullOrEmpty(csvF_Name[0].ToString()))
+                    string[] csvFileNameParts = txtSelFileName.Text.Trim().Split('.');
+                    if (String.IsNullOrEmpty(csvFileNameParts[0]))
                     {
                         MessageBox.Show("File name is invalid", "QA-ESIII Mini Plug-In", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         txtSelFileName.Focus();
@@ -960,9 +959,9 @@ namespace BluetoothApplication
 
                 string Report_Parameter_1 = "QA-ESIII Test Results";
 
-                DateTime startTime1 = DateTime.Now;
+                DateTime printDate = DateTime.Now;
                 // The date is shown as the full month name, a two-digit day and a four-digit year.
-                string Report_Parameter_2 = "DATE: " + startTime1.ToString("MMMM dd, yyyy");
+                string Report_Parameter_2 = "DATE: " + printDate.ToString("MMMM dd, yyyy");
 
                 RptViewer rpt = new RptViewer();
                 rpt.reportViewer1.LocalReport.DataSources.Clear();
@@ -986,11 +985,11 @@ namespace BluetoothApplication
 
                 // FileShare.ReadWrite allows the CSV to be opened while another program, such as a
                 // spreadsheet, still has it open.
-                FileStream f1 = new FileStream(txtSelPrintFileName.Text, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                StreamReader Reader12 = new StreamReader(f1);
+                FileStream csvStream = new FileStream(txtSelPrintFileName.Text, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                StreamReader csvStreamReader = new StreamReader(csvStream);
 
-                myReader = new StringReader(Reader12.ReadToEnd());
-                Reader12.Close();
+                myReader = new StringReader(csvStreamReader.ReadToEnd());
+                csvStreamReader.Close();
                
 
                 DataTable newTable = GetDataTableFromCSVFile(txtSelPrintFileName.Text);
