@@ -4,53 +4,53 @@ class Globalclass
     /// Holds up to 200 values written through GlobalVar; a 201st write indexes past the end and
     /// throws IndexOutOfRangeException.
     /// </summary>
-    static string[] m_vari = new string[200];
-    static int count1 = 0 ;
-    static string m_vari1 = "";
+    static string[] m_values = new string[200];
+    static int m_count = 0 ;
+    static string m_printTitle = "";
     static string m_vari2 = "";
 
-    static bool m_lastPag = false;
+    static bool m_lastPage = false;
     /// <summary>
     /// Starts true so the first printed page gets its heading.
     /// </summary>
     static bool m_PrtHead = true;
     
     /// <summary>
-    /// Each set stores at the current slot then advances count1; a get reads the value written
+    /// Each set stores at the current slot then advances m_count; a get reads the value written
     /// last (null before any set).
     /// </summary>
     static public string GlobalVar
     {
         get
         {
-            return count1 == 0 ? null : m_vari[count1 - 1];
+            return m_count == 0 ? null : m_values[m_count - 1];
         }
         set 
         {
-            m_vari[count1] = value;
-            count1++;
+            m_values[m_count] = value;
+            m_count++;
         }
     }
-    static public string GlobalVar1
+    static public string PrintTitle
     {
         get
         {
-            return m_vari1;
+            return m_printTitle;
         }
         set
         {
-            m_vari1 = value;
+            m_printTitle = value;
         }
     }
     static public bool lastpage
     {
         get
         {
-            return m_lastPag;
+            return m_lastPage;
         }
         set
         {
-            m_lastPag = value;
+            m_lastPage = value;
         }
     }
     /// <summary>

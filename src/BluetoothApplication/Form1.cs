@@ -940,18 +940,18 @@ namespace BluetoothApplication
                 // replaced with the default and saved as well.
                 if (TxtPrintTitle.Text != "")
                 {
-                    Globalclass.GlobalVar1 = TxtPrintTitle.Text;
+                    Globalclass.PrintTitle = TxtPrintTitle.Text;
                     Filepath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Fenmelix\QAESIII" + "\\PrintHeader.txt";
-                    System.IO.File.WriteAllText(Filepath, Globalclass.GlobalVar1);
+                    System.IO.File.WriteAllText(Filepath, Globalclass.PrintTitle);
                     PrintHeader = System.IO.File.ReadAllText(Filepath);
                     TxtPrintTitle.Text = PrintHeader;
                 }
                 else
                 {
                     TxtPrintTitle.Text = "Northwind Medical ";
-                    Globalclass.GlobalVar1 = TxtPrintTitle.Text;
+                    Globalclass.PrintTitle = TxtPrintTitle.Text;
                     Filepath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Fenmelix\QAESIII" + "\\PrintHeader.txt";
-                    System.IO.File.WriteAllText(Filepath, Globalclass.GlobalVar1);
+                    System.IO.File.WriteAllText(Filepath, Globalclass.PrintTitle);
                     PrintHeader = System.IO.File.ReadAllText(Filepath);
                     TxtPrintTitle.Text = PrintHeader;
                 }
