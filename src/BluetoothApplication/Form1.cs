@@ -52,7 +52,7 @@ namespace BluetoothApplication
         private string sFileContents = string.Empty;
         private string sCalVersion = string.Empty;
         private string sCalDate = string.Empty;
-        private string sCalTime = string.Empty;
+        private string sTestTime = string.Empty;
         private string sTestType = string.Empty;
         private string sTestData = string.Empty;
         private string Filepath = string.Empty;
@@ -524,7 +524,7 @@ namespace BluetoothApplication
                                         {
                                             RecordID = result[0];
                                             date = result[1];
-                                            sCalTime = result[2];
+                                            sTestTime = result[2];
                                             sTestType = result[3];
                                             sTestData = result[4];
                                             del_sec = result[5];
@@ -540,7 +540,7 @@ namespace BluetoothApplication
                                         {
                                             RecordID = result[0];
                                             date = result[1];
-                                            sCalTime = result[2];
+                                            sTestTime = result[2];
                                             sTestType = result[3];
                                             sTestData = "";
                                             del_sec = result[4];
@@ -556,7 +556,7 @@ namespace BluetoothApplication
                                         {
                                             RecordID = result[0];
                                             date = result[1];
-                                            sCalTime = result[2];
+                                            sTestTime = result[2];
                                             sTestType = result[3];
                                             sTestData = result[4];
                                             del_sec = "";
@@ -573,7 +573,7 @@ namespace BluetoothApplication
                                         {
                                             RecordID = result[0];
                                             date = result[1];
-                                            sCalTime = result[2];
+                                            sTestTime = result[2];
                                             sTestType = result[3];
                                             sTestData = result[4];
                                             del_sec = result[5];
@@ -588,7 +588,7 @@ namespace BluetoothApplication
                                     {
                                         RecordID = result[0];
                                         date = result[1];
-                                        sCalTime = result[2];
+                                        sTestTime = result[2];
                                         sTestType = "N/A";
                                         sTestData = "";
                                         del_sec = "";
@@ -607,7 +607,7 @@ namespace BluetoothApplication
                             rec_count++;
 
                             #region DataFetch
-                            mfttestresult.Rows.Add(RecordID, date, sCalTime, sTestType, sTestData, del_sec, pow, curr, voltage_pkpk, crest_fact);
+                            mfttestresult.Rows.Add(RecordID, date, sTestTime, sTestType, sTestData, del_sec, pow, curr, voltage_pkpk, crest_fact);
                         }
                             #endregion
                         catch (Exception ex)
